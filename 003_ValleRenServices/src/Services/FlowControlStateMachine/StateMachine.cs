@@ -1,0 +1,262 @@
+using Microsoft.Extensions.Logging;
+using ValleRen.ActionOutcome.FlowControlStateMachine;
+using ValleRen.ActionOutcome.WebClient.JsonWebResponses;
+using ValleRen.Contracts.FlowControlStateMachine;
+using ValleRen.Services.Services.FlowControl.Helpers;
+using System;
+using System.Collections.Generic;
+
+namespace ValleRen.Services.Services.FlowControlStateMachine
+{
+    /// <summary>
+    /// Per-counter state machine: each state is a handler method, and setting State swaps in the
+    /// handler that the next command runs against.
+    /// </summary>
+    public class StateMachine : IStateMachine
+    {
+        private readonly ILogger<StateMachine> logger;
+
+        private readonly ITicketHandler ticketHandler;
+        private StateMachineState _state;
+        private Dictionary<StateMachineState, StateDelegate> stateDictionary;
+        private StateDelegate stateDelegate;
+        /// <summary>
+        /// Makes LoadMachine run only once, so the handler dictionary is never filled twice, which
+        /// would throw on a duplicate key.
+        /// </summary>
+        private bool machineLoaded = false;
+        private int? locationId;
+        private int? counterId;
+
+        public StateMachine(ILogger<StateMachine> logger, 
+            ITicketHandler ticketHandler)
+        {
+            this.logger = logger;
+            this.ticketHandler = ticketHandler;
+            stateDictionary = new Dictionary<StateMachineState, StateDelegate>();
+        }
+
+        public StateMachineState State
+        {
+            get => _state;
+            set 
+            {
+                _state = value;
+                // Throws KeyNotFoundException if assigned before LoadMachine has registered the
+                // handlers.
+                stateDelegate = stateDictionary[value];
+            }
+        }
+
+        /// <summary>
+        /// Must be called before MoveNextState. Later calls are ignored, keeping the first location
+        /// and counter IDs.
+        /// </summary>
+        public void LoadMachine(int? locationId, int? counterId)
+        {
+            if (machineLoaded)
+            {
+                return ;
+            }
+
+            machineLoaded = true;
+            this.locationId = locationId;
+            this.counterId = counterId;
+            stateDictionary.Add(StateMachineState.StandBy, StandByState);
+            stateDictionary.Add(StateMachineState.WaitingForClient, WaitingForClientState);
+            stateDictionary.Add(StateMachineState.TicketWorkInProgress, TicketWorkInProgressState);
+            stateDictionary.Add(StateMachineState.CounterBreak, CounterBreakState);
+
+            // Assigned last because the setter looks up the handler added just above.
+            State = StateMachineState.StandBy;
+        }
+
+        public StateMachineResponse MoveNextState(StateMachineCommand command)
+        {
+            if (command == StateMachineCommand.ClientClosesTheApplication)
+            {
+                // Closing an unloaded machine is accepted as a clean session end rather than an
+                // error.
+                if (stateDictionary.Count == 0)
+                {
+                    return new StateMachineResponse(TransitionAttemptResult.ClientApplicationClosesItsSession);
+                }
+            }
+
+            if (stateDictionary.Count == 0)
+            {
+                logger.LogError("The state machine was not loaded");
+                throw new Exception("Load the machine first!");
+            }
+
+            // stateDelegate is always set once loaded, so the null-conditional only guards the
+            // unloaded case, which has already thrown.
+            return stateDelegate?.Invoke(command);  
+        }
+
+        public StateMachineResponse StandByState(StateMachineCommand command)
+        {
+            StateMachineResponse result = default;
+            #region Command
+            switch (command)
+            {
+                case StateMachineCommand.Next:
+                    // The handler's result decides the next state; the status text from the server
+                    // refines a successful call.
+                    result = ticketHandler.GetNextTicket(locationId, counterId);
+                    switch (result.Result)
+                    {
+                        case TransitionAttemptResult.NoTicketInWaitingQueue:
+                            State = StateMachineState.WaitingForClient;
+                            break;
+
+                        case TransitionAttemptResult.SuccessOnCallNextTicket:
+                            if (result.Body is NextTicketRoot tRoot)
+                            {
+                                // Status is compared case-insensitively; any other or null status
+                                // leaves the state at StandBy.
+                                switch (tRoot.Status?.ToLower())
+                                {
+                                    case "waitingforclient":
+                                        State = StateMachineState.WaitingForClient;
+                                        break;
+
+                                    case "inprogress":
+                                        State = StateMachineState.TicketWorkInProgress;
+                                        break;
+                                }
+                            }
+                            break;
+
+                        case TransitionAttemptResult.SuccessOnCallSpecificTicket:
+                            if (result.Body is NextTicketRoot spTRoot)
+                            {
+                                switch (spTRoot.Status?.ToLower())
+                                {
+                                    case "waitingforclient":
+                                        State = StateMachineState.WaitingForClient;
+                                        break;
+
+                                    case "inprogress":
+                                        State = StateMachineState.TicketWorkInProgress;
+                                        break;
+                                }
+                            }
+                            break;
+                    }
+
+                    // Repeats the NoTicketInWaitingQueue transition done in the switch above, so
+                    // the outcome is the same either way.
+                    State = result.Result == TransitionAttemptResult.NoTicketInWaitingQueue
+                        ? StateMachineState.WaitingForClient : State;
+
+                    return result;
+                case StateMachineCommand.Break:
+                    result = ticketHandler.SetCounterOnBreak(locationId, counterId);
+
+                    // The counter goes on break only if the handler reports success; otherwise it
+                    // stays in StandBy.
+                    State = result.Result == TransitionAttemptResult.SuccessOnCounterBreak
+                        ? StateMachineState.CounterBreak : State;
+                    return result;
+                case StateMachineCommand.ClientClosesTheApplication:
+                    result = ClientClosesTheApplication();
+                    return result;
+            }
+            #endregion
+
+            // Commands not handled in StandBy, such as CancelTicket or FinalizeTicket, change
+            // nothing.
+            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.WrongCommandForCurrentState);
+        }
+
+        public StateMachineResponse WaitingForClientState(StateMachineCommand command)
+        {
+            #region Command
+            switch (command)
+            {
+                case StateMachineCommand.ClientNotPresented:
+                    var outcomeReset = ticketHandler.SwitchToClientNotPresented();
+                    // The state moves regardless of the handler's outcome, which is only passed
+                    // back to the caller.
+                    State = StateMachineState.StandBy;
+                    return outcomeReset;
+                case StateMachineCommand.StartWorkingOnTicket:
+                    var outcomeStart = ticketHandler.SwitchToStartWorkingOnTicket();
+                    // Also moves unconditionally, so a failed start still leaves the machine in
+                    // TicketWorkInProgress.
+                    State = StateMachineState.TicketWorkInProgress;
+                    return outcomeStart;
+                case StateMachineCommand.ClientClosesTheApplication:
+                    var result = ClientClosesTheApplication();
+                    return result;
+            }
+            #endregion
+
+            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.WrongCommandWhileWaitingForClient);
+        }
+
+        public StateMachineResponse TicketWorkInProgressState(StateMachineCommand command)
+        {
+            #region Command
+            switch (command)
+            {
+                case StateMachineCommand.CancelTicket:
+                    var outcomeCancel = ticketHandler.SwitchToCancelTicket();
+                    // Cancel and finalize both return to StandBy whatever the handler reports.
+                    State = StateMachineState.StandBy;
+                    return outcomeCancel;
+                case StateMachineCommand.FinalizeTicket:
+                    var outcomeFinalize = ticketHandler.SwitchToFinalizedTicket();
+                    State = StateMachineState.StandBy;
+                    return outcomeFinalize;
+                case StateMachineCommand.ClientClosesTheApplication:
+                    return ClientClosesTheApplication();
+            }
+            #endregion
+
+            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.WrongCommandWhileTicketWorkInProgress);
+        }
+        public StateMachineResponse CounterBreakState(StateMachineCommand command)
+        {
+            StateMachineResponse result = default;
+            #region Command
+            switch (command)
+            {
+                case StateMachineCommand.Next:
+                    result = ticketHandler.GetNextTicket(locationId, counterId);
+                    // Leaving a break with Next goes to WaitingForClient only on an empty queue;
+                    // every other outcome, including a called ticket, goes to StandBy.
+                    State = result.Result == TransitionAttemptResult.NoTicketInWaitingQueue
+                        ? StateMachineState.WaitingForClient : StateMachineState.StandBy;
+                    return result;
+                case StateMachineCommand.ClientClosesTheApplication:
+                    result = ClientClosesTheApplication();
+                    return result;
+            }
+            #endregion
+
+            // Unrecognised commands during a break reuse the work-in-progress error code.
+            result = TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.WrongCommandWhileTicketWorkInProgress);
+            return result;
+        }
+
+        /// <summary>
+        /// Closing is clean only when no client or ticket is being handled; otherwise it reports
+        /// state confusion. The state itself is never changed.
+        /// </summary>
+        public StateMachineResponse ClientClosesTheApplication()
+        {
+            switch (State)
+            {
+                case StateMachineState.StandBy:
+                case StateMachineState.CounterBreak:
+                    return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ClientApplicationClosesItsSession);
+            }
+
+            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ClientApplicationCauseStateConfusion);
+        }
+
+        private delegate StateMachineResponse StateDelegate(StateMachineCommand command);
+    }
+}
