@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Configuration;
+using System.IO;
 
 namespace ValleRen.Extensions
 {

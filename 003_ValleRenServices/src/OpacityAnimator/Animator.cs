@@ -18,9 +18,9 @@ namespace ValleRen.Services.OpacityAnimator
                 {
                     Thread.Sleep(10);
                     // 100 steps of 10 ms give about one second. Opacity climbs 0.00 to 0.99 for
-                    // SHOW and falls 1.00 to 0.01 otherwise, so the exact end value is never sent.
+                    // Show and falls 1.00 to 0.01 otherwise, so the exact end value is never sent.
                     var opacity = 0.01 * step;
-                    opacity = direction == AnimatorAction.SHOW ? opacity : 1f - opacity;
+                    opacity = direction == AnimatorAction.Show ? opacity : 1f - opacity;
                     opacityCallback?.Invoke(opacity);
                     step++;
                 }

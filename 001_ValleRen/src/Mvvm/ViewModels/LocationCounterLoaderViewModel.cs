@@ -78,12 +78,12 @@ namespace ValleRen.Mvvm.ViewModels
         /// </summary>
         private void MessageBusListener(BaseActionMessage message)
         {
-            if (message.MessageType == BusMessageType.PresentLoader)
+            if (message.MessageType == BusMessageType.PresentLocationsCountersLoader)
             {
                 ProgressbarValue = 0;
                 Opacity = 0;
                 IsVisible = true;
-                animator?.Animate(AnimatorAction.FadeIn, o =>
+                animator?.Animate(AnimatorAction.Show, o =>
                 {
                     Opacity = o;
                     ProgressbarValue = (int)(o * 100);
@@ -117,7 +117,7 @@ namespace ValleRen.Mvvm.ViewModels
             this.logger.LogInformation(logMessage);
             ProgressbarValue = 50;
             ProgressbarValue = 100;
-            this.animator?.Animate(AnimatorAction.FadeOut, o =>
+            this.animator?.Animate(AnimatorAction.Hide, o =>
             {
                 Opacity = o;
             }, EmitLocationsCountersLoaded);

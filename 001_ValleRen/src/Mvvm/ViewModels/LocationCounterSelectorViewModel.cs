@@ -207,7 +207,7 @@ namespace ValleRen.Mvvm.ViewModels
                 CountersEnabled = false;
                 Opacity = 0;
                 IsVisible = true;
-                animator?.Animate(AnimatorAction.FadeIn,
+                animator?.Animate(AnimatorAction.Show,
                     o =>
                     {
                         Opacity = o;
@@ -321,7 +321,7 @@ namespace ValleRen.Mvvm.ViewModels
                     CountersEnabled = false;
                     ProgressbarValue = 0;
                     SelectButtonEnabled = false;
-                    animator?.Animate(AnimatorAction.FadeIn,
+                    animator?.Animate(AnimatorAction.Show,
                        o =>
                        {
                            ProgressbarOpacity = o;
@@ -350,7 +350,7 @@ namespace ValleRen.Mvvm.ViewModels
         {
             LoadCountersList();
             ProgressbarValue = 100;
-            animator?.Animate(AnimatorAction.FadeOut,
+            animator?.Animate(AnimatorAction.Hide,
                     o =>
                     {
                         ProgressbarOpacity = o;
@@ -470,7 +470,7 @@ namespace ValleRen.Mvvm.ViewModels
             {
                 return;
             }
-            animator?.Animate(AnimatorAction.FadeOut,
+            animator?.Animate(AnimatorAction.Hide,
                o =>
                {
                    Opacity = o;

@@ -4,7 +4,6 @@ using ValleRen.ActionOutcome.Messenger.Messages;
 using ValleRen.ActionOutcome.WebClient.JsonWebResponses;
 using ValleRen.Commands;
 using ValleRen.Contracts.FlowControlStateMachine;
-using ValleRen.Contracts.LogFactory;
 using ValleRen.Contracts.Messenger;
 using ValleRen.Contracts.Mvvm.ViewModels;
 using ValleRen.Services.Messenger.Messages;
@@ -93,18 +92,18 @@ namespace ValleRen.Mvvm.ViewModels
                 {
                     // The close request goes through the state machine so an active ticket can
                     // block the window from closing.
-                    var result = stateMachine.MoveNextState(StateMachineCommand.Close);
+                    var result = stateMachine.MoveNextState(StateMachineCommand.CloseTheApplication);
 
                     // A null result leaves Cancel untouched, so the window closes unless some
                     // other handler cancels it.
                     if (result != null)
                         switch (result.Result)
                         {
-                            case TransitionAttemptResult.Success:
+                            case TransitionAttemptResult.AplicatiaSePoateInchideNuExistaBonInLucru:
                                 cancelEventArgs.Cancel = false;
                                 break;
 
-                            case TransitionAttemptResult.HasActiveBon:
+                            case TransitionAttemptResult.AplicatiaNuSePoateInchideExistaBonInLucru:
                                 MessageBoxResult messageBoxResult = MessageBoxResult.No;
 
                                 // Only the "Da" answer allows closing; any other choice of the

@@ -7,7 +7,6 @@ using ValleRen.Commands;
 using ValleRen.Contracts.Animator;
 using ValleRen.Contracts.Configuration;
 using ValleRen.Contracts.FlowControlStateMachine;
-using ValleRen.Contracts.LogFactory;
 using ValleRen.Contracts.Messenger;
 using ValleRen.Contracts.Mvvm.ViewModels;
 using ValleRen.Contracts.WebClient;
@@ -249,36 +248,36 @@ namespace ValleRen.Mvvm.ViewModels
                 checkIsReservedOnLoop.Interval = TimeSpan.FromMinutes(1);
                 checkIsReservedOnLoop.Tick += CheckIsReservedOnLoop_Tick;
 
-                animator?.Animate(AnimatorAction.FadeIn,
-                    requestAnimationTickInfo: (o) => { Opacity = o; },
-                    requestAnimationStopInfo: null);
+                animator?.Animate(AnimatorAction.Show,
+                    opacityCallback: (o) => { Opacity = o; },
+                    triggerCallback: null);
             }
         }
 
 
         private void ExecuteUrmatorulBonClickCommand(object parameter)
         {
-            SendCommandToStateMachine(StateMachineCommand.StartAnotherBon, "Următorul bon");
+            SendCommandToStateMachine(StateMachineCommand.MoveToNextTicket, "Următorul bon");
         }
 
         private void ExecuteIncepeLucrulClickCommand(object parameter)
         {
-            SendCommandToStateMachine(StateMachineCommand.StartActiveBon, "Bon in lucru");
+            SendCommandToStateMachine(StateMachineCommand.StartWorkingOnTicket, "Bon in lucru");
         }
 
         private void ExecuteFinalizatClickCommand(object parameter)
         {
-            SendCommandToStateMachine(StateMachineCommand.FinalizeActiveBon, "Bon finalizat");
+            SendCommandToStateMachine(StateMachineCommand.FinalizedTicket, "Bon finalizat");
         }
 
         private void ExecuteAnulatClickCommand(object parameter)
         {
-            SendCommandToStateMachine(StateMachineCommand.ReportActiveBonAsAnulat, "Bon anulat");
+            SendCommandToStateMachine(StateMachineCommand.CancelTicket, "Bon anulat");
         }
 
         private void ExecutePauzaClickCommand(object parameter)
         {
-            SendCommandToStateMachine(StateMachineCommand.PauzaActiveBon, "In pauză");
+            SendCommandToStateMachine(StateMachineCommand.MoveCounterOnBreak, "In pauză");
         }
 
         private void SendCommandToStateMachine(StateMachineCommand command, string status)
@@ -312,7 +311,7 @@ namespace ValleRen.Mvvm.ViewModels
 
             switch (result.Result)
             {
-                case TransitionAttemptResult.NoMoreBon:
+                case TransitionAttemptResult.NuExistaBonuriEmise:
                     UserMessage = "Nu există bonuri alocate";
                     response = " ";
                     ClearUiFields();
@@ -328,7 +327,9 @@ namespace ValleRen.Mvvm.ViewModels
                         }
                     }
                     break;
-                case TransitionAttemptResult.BonWasChanged:
+                case TransitionAttemptResult.UrmatorulBon_Get_Ok:
+                case TransitionAttemptResult.BonPrecedent_waitingForClient_Get_Ok:
+                case TransitionAttemptResult.BonPrecedent_inProgress_Get_Ok:
                     if (result.Body != null)
                     {
                         if (result.Body is NextTicketRoot root)
@@ -410,7 +411,7 @@ namespace ValleRen.Mvvm.ViewModels
                     }
 
                     break;
-                case TransitionAttemptResult.StoppedToInformIsPause:
+                case TransitionAttemptResult.Pauza_Get_Ok:
                     if (result.Body != null)
                     {
                         if (result.Body is PauzaWebResponse pauzaWebResponse)
@@ -428,7 +429,7 @@ namespace ValleRen.Mvvm.ViewModels
                     }
                     break;
 
-                case TransitionAttemptResult.Success:
+                case TransitionAttemptResult.AplicatiaSePoateInchideNuExistaBonInLucru:
                     break;
             }
 
@@ -487,7 +488,7 @@ namespace ValleRen.Mvvm.ViewModels
 
                 // Closing for a no-show goes through the normal command path, which also stops the
                 // poll and resets the timer.
-                SendCommandToStateMachine(StateMachineCommand.BonWasNotPerformedSystemClose, "Client neprezentat");
+                SendCommandToStateMachine(StateMachineCommand.ClientNotPresented, "Client neprezentat");
             }
         }
         private void CheckIsReservedOnLoop_Tick(object? sender, EventArgs e)

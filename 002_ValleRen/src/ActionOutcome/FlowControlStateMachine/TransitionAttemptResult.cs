@@ -45,5 +45,7 @@ namespace ValleRen.ActionOutcome.FlowControlStateMachine
         /// </summary>
         AplicatiaSePoateInchideNuExistaBonInLucru,
         AplicatiaNuSePoateInchideExistaBonInLucru,
+
+        UrmatorulBon_Get_AsteaptaOperatiuneaCurenta,
     }
 }

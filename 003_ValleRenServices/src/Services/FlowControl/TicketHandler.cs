@@ -47,7 +47,7 @@ namespace ValleRen.Services.Services.FlowControl
             TransitionAttemptResult state = default;
             if (response is null)
             {
-                state = TransitionAttemptResult.RecordNotFound;
+                state = TransitionAttemptResult.NuExistaBonuriEmise;
                 return TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
             }
 
@@ -57,7 +57,7 @@ namespace ValleRen.Services.Services.FlowControl
             {
                 case 200:
                 {
-                    state = TransitionAttemptResult.GetNextTicketSucesss;
+                    state = TransitionAttemptResult.UrmatorulBon_Get_Ok;
 
                     var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
                     logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Preluare bon");
@@ -67,7 +67,7 @@ namespace ValleRen.Services.Services.FlowControl
                 // emitter, so the caller gets no ticket data.
                 case 209:
                 {
-                    state = TransitionAttemptResult.WaitForCurrentOperationToComplete;
+                    state = TransitionAttemptResult.UrmatorulBon_Get_AsteaptaOperatiuneaCurenta;
                     return TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
                 }
                 case 207:
@@ -78,10 +78,10 @@ namespace ValleRen.Services.Services.FlowControl
                     switch (response?.Status?.ToLower())
                     {
                         case "waitingforclient":
-                            state = TransitionAttemptResult.GetNextTicketWaitForCustomerWaitingSucesss;
+                            state = TransitionAttemptResult.BonPrecedent_waitingForClient_Get_Ok;
                             break;
                         case "inprogress":
-                            state = TransitionAttemptResult.GetNextTicketWaitForCustomerInProgress;
+                            state = TransitionAttemptResult.BonPrecedent_inProgress_Get_Ok;
                             break;
                     }
 
@@ -91,7 +91,7 @@ namespace ValleRen.Services.Services.FlowControl
                 }
             }
 
-            state = TransitionAttemptResult.GetNextTicketFail;
+            state = TransitionAttemptResult.UrmatorulBon_Get_Error;
             return TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
         }
 
@@ -103,7 +103,7 @@ namespace ValleRen.Services.Services.FlowControl
             var response = ChangeTicketStatusAsync<WebRequestPostResponse>("NotPresented").GetAwaiter().GetResult();
             if (response?.StatusCode == HttpStatusCode.OK)
             {
-                var state = TransitionAttemptResult.StatusCustomerNotPresentedSucccess;
+                var state = TransitionAttemptResult.ClientNeprezentat_Post_Ok;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Bonul a fost inchis pentru neprezentare client");
@@ -111,7 +111,7 @@ namespace ValleRen.Services.Services.FlowControl
             }
             else
             {
-                var state = TransitionAttemptResult.StatusCustomerNotPresentedFail;
+                var state = TransitionAttemptResult.ClientNeprezentat_Post_Error;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Bonul nu a putut fi inchis pentru neprezentare client");
@@ -124,7 +124,7 @@ namespace ValleRen.Services.Services.FlowControl
             var response = ChangeTicketStatusAsync<WebRequestGetResponse>("InProgress").GetAwaiter().GetResult();
             if (response?.StatusCode == HttpStatusCode.OK)
             {
-                var state = TransitionAttemptResult.TicketWorkStartSuccess;
+                var state = TransitionAttemptResult.IncepeLucrul_Post_Ok;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} S-a inceput prelucrarea bonului");
@@ -132,7 +132,7 @@ namespace ValleRen.Services.Services.FlowControl
             }
             else
             {
-                var state = TransitionAttemptResult.TicketWorkStartFail;
+                var state = TransitionAttemptResult.IncepeLucrul_Post_Error;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Nu s-a putut incepe prelucrarea bonului");
@@ -145,7 +145,7 @@ namespace ValleRen.Services.Services.FlowControl
             var response = ChangeTicketStatusAsync<WebRequestGetResponse>("InComplete").GetAwaiter().GetResult();
             if (response?.StatusCode == HttpStatusCode.OK)
             {
-                var state = TransitionAttemptResult.TicketCanceledSuccess;
+                var state = TransitionAttemptResult.AnuleazaBon_Post_Ok;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Bonul a fost anulat");
@@ -153,7 +153,7 @@ namespace ValleRen.Services.Services.FlowControl
             }
             else
             {
-                var state = TransitionAttemptResult.TicketCanceledFail;
+                var state = TransitionAttemptResult.AnuleazaBon_Post_Error;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Bonul nu a putut fi anulat");
@@ -166,7 +166,7 @@ namespace ValleRen.Services.Services.FlowControl
             var response = ChangeTicketStatusAsync<WebRequestGetResponse>("Finalized").GetAwaiter().GetResult();
             if (response?.StatusCode == HttpStatusCode.OK)
             {
-                var state = TransitionAttemptResult.TicketFinalazedSucccess;
+                var state = TransitionAttemptResult.BonFinalizat_Post_Ok;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Bon finalizat");
@@ -174,7 +174,7 @@ namespace ValleRen.Services.Services.FlowControl
             }
             else
             {
-                var state = TransitionAttemptResult.TicketFinalizedFail;
+                var state = TransitionAttemptResult.BonFinalizat_Post_Error;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Bonul nu a putut fi finalizat");
@@ -193,7 +193,7 @@ namespace ValleRen.Services.Services.FlowControl
             // Any non-null reply counts as the break having started; its content is not inspected.
             if (response is not null)
             {
-                var state = TransitionAttemptResult.BreakTimeStarted;
+                var state = TransitionAttemptResult.Pauza_Get_Ok;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Ghiseu in pauza");
@@ -201,7 +201,7 @@ namespace ValleRen.Services.Services.FlowControl
             }
             else
             {
-                var state = TransitionAttemptResult.BreakTimeFail;
+                var state = TransitionAttemptResult.Pauza_Get_Error;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
                 // A failure here is logged at Information level, unlike the other failed

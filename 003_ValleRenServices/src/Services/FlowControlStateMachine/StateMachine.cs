@@ -73,13 +73,13 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
 
         public StateMachineResponse MoveNextState(StateMachineCommand command)
         {
-            if (command == StateMachineCommand.ClientClosesTheApplication)
+            if (command == StateMachineCommand.CloseTheApplication)
             {
                 // Closing an unloaded machine is accepted as a clean session end rather than an
                 // error.
                 if (stateDictionary.Count == 0)
                 {
-                    return new StateMachineResponse(TransitionAttemptResult.ClientApplicationClosesItsSession);
+                    return new StateMachineResponse(TransitionAttemptResult.AplicatiaSePoateInchideNuExistaBonInLucru);
                 }
             }
 
@@ -100,17 +100,17 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
             #region Command
             switch (command)
             {
-                case StateMachineCommand.Next:
+                case StateMachineCommand.MoveToNextTicket:
                     // The handler's result decides the next state; the status text from the server
                     // refines a successful call.
                     result = ticketHandler.GetNextTicket(locationId, counterId);
                     switch (result.Result)
                     {
-                        case TransitionAttemptResult.NoTicketInWaitingQueue:
+                        case TransitionAttemptResult.NuExistaBonuriEmise:
                             State = StateMachineState.WaitingForClient;
                             break;
 
-                        case TransitionAttemptResult.SuccessOnCallNextTicket:
+                        case TransitionAttemptResult.UrmatorulBon_Get_Ok:
                             if (result.Body is NextTicketRoot tRoot)
                             {
                                 // Status is compared case-insensitively; any other or null status
@@ -128,7 +128,8 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
                             }
                             break;
 
-                        case TransitionAttemptResult.SuccessOnCallSpecificTicket:
+                        case TransitionAttemptResult.BonPrecedent_waitingForClient_Get_Ok:
+                        case TransitionAttemptResult.BonPrecedent_inProgress_Get_Ok:
                             if (result.Body is NextTicketRoot spTRoot)
                             {
                                 switch (spTRoot.Status?.ToLower())
@@ -145,21 +146,21 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
                             break;
                     }
 
-                    // Repeats the NoTicketInWaitingQueue transition done in the switch above, so
+                    // Repeats the NuExistaBonuriEmise transition done in the switch above, so
                     // the outcome is the same either way.
-                    State = result.Result == TransitionAttemptResult.NoTicketInWaitingQueue
+                    State = result.Result == TransitionAttemptResult.NuExistaBonuriEmise
                         ? StateMachineState.WaitingForClient : State;
 
                     return result;
-                case StateMachineCommand.Break:
+                case StateMachineCommand.MoveCounterOnBreak:
                     result = ticketHandler.SetCounterOnBreak(locationId, counterId);
 
                     // The counter goes on break only if the handler reports success; otherwise it
                     // stays in StandBy.
-                    State = result.Result == TransitionAttemptResult.SuccessOnCounterBreak
+                    State = result.Result == TransitionAttemptResult.Pauza_Get_Ok
                         ? StateMachineState.CounterBreak : State;
                     return result;
-                case StateMachineCommand.ClientClosesTheApplication:
+                case StateMachineCommand.CloseTheApplication:
                     result = ClientClosesTheApplication();
                     return result;
             }
@@ -167,7 +168,7 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
 
             // Commands not handled in StandBy, such as CancelTicket or FinalizeTicket, change
             // nothing.
-            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.WrongCommandForCurrentState);
+            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedUrmatorulBon);
         }
 
         public StateMachineResponse WaitingForClientState(StateMachineCommand command)
@@ -187,13 +188,13 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
                     // TicketWorkInProgress.
                     State = StateMachineState.TicketWorkInProgress;
                     return outcomeStart;
-                case StateMachineCommand.ClientClosesTheApplication:
+                case StateMachineCommand.CloseTheApplication:
                     var result = ClientClosesTheApplication();
                     return result;
             }
             #endregion
 
-            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.WrongCommandWhileWaitingForClient);
+            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedIncepeLucrul);
         }
 
         public StateMachineResponse TicketWorkInProgressState(StateMachineCommand command)
@@ -206,16 +207,16 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
                     // Cancel and finalize both return to StandBy whatever the handler reports.
                     State = StateMachineState.StandBy;
                     return outcomeCancel;
-                case StateMachineCommand.FinalizeTicket:
+                case StateMachineCommand.FinalizedTicket:
                     var outcomeFinalize = ticketHandler.SwitchToFinalizedTicket();
                     State = StateMachineState.StandBy;
                     return outcomeFinalize;
-                case StateMachineCommand.ClientClosesTheApplication:
+                case StateMachineCommand.CloseTheApplication:
                     return ClientClosesTheApplication();
             }
             #endregion
 
-            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.WrongCommandWhileTicketWorkInProgress);
+            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedAnuleazaBonOrBonFinalizat);
         }
         public StateMachineResponse CounterBreakState(StateMachineCommand command)
         {
@@ -223,21 +224,21 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
             #region Command
             switch (command)
             {
-                case StateMachineCommand.Next:
+                case StateMachineCommand.MoveToNextTicket:
                     result = ticketHandler.GetNextTicket(locationId, counterId);
                     // Leaving a break with Next goes to WaitingForClient only on an empty queue;
                     // every other outcome, including a called ticket, goes to StandBy.
-                    State = result.Result == TransitionAttemptResult.NoTicketInWaitingQueue
+                    State = result.Result == TransitionAttemptResult.NuExistaBonuriEmise
                         ? StateMachineState.WaitingForClient : StateMachineState.StandBy;
                     return result;
-                case StateMachineCommand.ClientClosesTheApplication:
+                case StateMachineCommand.CloseTheApplication:
                     result = ClientClosesTheApplication();
                     return result;
             }
             #endregion
 
             // Unrecognised commands during a break reuse the work-in-progress error code.
-            result = TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.WrongCommandWhileTicketWorkInProgress);
+            result = TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedAnuleazaBonOrBonFinalizat);
             return result;
         }
 
@@ -251,10 +252,10 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
             {
                 case StateMachineState.StandBy:
                 case StateMachineState.CounterBreak:
-                    return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ClientApplicationClosesItsSession);
+                    return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.AplicatiaSePoateInchideNuExistaBonInLucru);
             }
 
-            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ClientApplicationCauseStateConfusion);
+            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.AplicatiaNuSePoateInchideExistaBonInLucru);
         }
 
         private delegate StateMachineResponse StateDelegate(StateMachineCommand command);

@@ -1,0 +1,6 @@
+namespace ValleRen.Contracts.Mvvm.ViewModels
+{
+    public interface ILocationCounterSelectorViewModel
+    {
+    }
+}

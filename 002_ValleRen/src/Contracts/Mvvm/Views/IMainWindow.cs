@@ -1,0 +1,6 @@
+namespace ValleRen.Contracts.Mvvm.Views
+{
+    public interface IMainWindow
+    {
+    }
+}
