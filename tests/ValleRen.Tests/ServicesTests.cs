@@ -1,6 +1,7 @@
 using System.Configuration;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
 using ValleRen.ActionOutcome.FlowControlStateMachine;
 using ValleRen.ActionOutcome.OpacityAnimator;
 using ValleRen.Contracts.Animator;
@@ -18,12 +19,14 @@ namespace ValleRen.Tests
         /// <summary>
         /// The services as App registers them, over the given settings.
         /// </summary>
-        internal static ServiceProvider Services(Dictionary<string, string?> settings)
+        internal static ServiceProvider Services(Dictionary<string, string?> settings) =>
+            Services(new ConfigurationBuilder().AddInMemoryCollection(settings).Build());
+
+        internal static ServiceProvider Services(IConfiguration configuration, Action<ILoggingBuilder>? logging = null)
         {
-            var configuration = new ConfigurationBuilder().AddInMemoryCollection(settings).Build();
             return new ServiceCollection()
-                .AddLogging()
-                .AddSingleton<IConfiguration>(configuration)
+                .AddLogging(logging ?? (_ => { }))
+                .AddSingleton(configuration)
                 .AddInfrastructureServices()
                 .BuildServiceProvider();
         }
