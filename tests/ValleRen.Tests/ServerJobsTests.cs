@@ -171,15 +171,21 @@ namespace ValleRen.Tests
         }
 
         [Fact]
-        public void DisplayMessages_PingEachDisplayOfATicket()
+        public void DisplayMessages_PingEachDisplayOfATicket_ReportTheOneThatDoesNotAnswer()
         {
+            var down = $"http://127.0.0.1:{FreePort()}/display/down";
+            queue.Location(1).Displays.Add(down);
             var ticket = (NextTicketRoot)Machine(services, 1, 11).MoveNextState(MoveToNextTicket).Body;
 
             services.GetRequiredService<IDisplayMessagesWebClient>()
                 .SendDisplayMessage(ticket.Displays, "1", services.GetRequiredService<IConfigProvider>().NotificationDisplayUrl);
 
-            Assert.True(SpinWait.SpinUntil(() => { lock (queue) return queue.Pings.Count == 2; }, TimeSpan.FromSeconds(10)));
+            Assert.True(SpinWait.SpinUntil(() => { lock (queue) return queue.Pings.Count == 2 && queue.Reports.Count > 0; }, TimeSpan.FromSeconds(10)));
+            Thread.Sleep(300);
             Assert.All(queue.Pings.Values, pings => Assert.Equal(1, pings));
+            var report = Assert.Single(queue.Reports);
+            Assert.Equal(("1", down), (report.LocationId, report.Url));
+            Assert.NotEmpty(report.ErrorMessage);
         }
 
         [Fact]

@@ -51,12 +51,10 @@ namespace ValleRen.Services.Services.WebClient
 
                 var errorMessage = "Bad response from server";
                 logger.LogError(errorMessage);
-                // typeof(T).GetType() is the runtime Type object, not T, so this checks the base
-                // type of that object rather than of T.
-                if (typeof(T).GetType().BaseType.Equals(typeof(WebRequestResponse)))
+                // Holds only where T has a public constructor taking the error alone, as
+                // WebRequestResponse has; every other T returns null.
+                if (typeof(T).GetConstructor([typeof(string)]) is not null)
                 {
-                    // Requires T to have a public constructor taking a single string; otherwise
-                    // CreateInstance throws and the outer catch handles it.
                     result = (T)Activator.CreateInstance(typeof(T), new object[] { errorMessage });
                     return result;
                 }
@@ -65,7 +63,7 @@ namespace ValleRen.Services.Services.WebClient
             {
                 var errorMessage = eHttp.Message;
                 logger.LogError(errorMessage);
-                if (typeof(T).GetType().BaseType.Equals(typeof(WebRequestResponse)))
+                if (typeof(T).GetConstructor([typeof(string)]) is not null)
                 {
                     result = (T)Activator.CreateInstance(typeof(T), new object[] { eHttp.Message });
                     return result;
@@ -76,7 +74,7 @@ namespace ValleRen.Services.Services.WebClient
             {
                 var errorMessage = eHttp.Message;
                 logger.LogError(errorMessage);
-                if (typeof(T).GetType().BaseType.Equals(typeof(WebRequestResponse)))
+                if (typeof(T).GetConstructor([typeof(string)]) is not null)
                 {
                     result = (T)Activator.CreateInstance(typeof(T), new object[] { eHttp.Message });
                     return result;
@@ -125,7 +123,7 @@ namespace ValleRen.Services.Services.WebClient
 
                     var errorMessage = "Bad response from server";
                     logger.LogError(errorMessage);
-                    if (typeof(T).GetType().BaseType.Equals(typeof(WebRequestResponse)))
+                    if (typeof(T).GetConstructor([typeof(string)]) is not null)
                     {
                         result = (T)Activator.CreateInstance(typeof(T), new object[] { errorMessage });
                         return result;
@@ -138,7 +136,7 @@ namespace ValleRen.Services.Services.WebClient
                 var errorMessage = eHttp.Message;
                 logger.LogError(errorMessage);
 
-                if (typeof(T).GetType().BaseType.Equals(typeof(WebRequestResponse)))
+                if (typeof(T).GetConstructor([typeof(string)]) is not null)
                 {
                     result = (T)Activator.CreateInstance(typeof(T), new object[] { eHttp.Message });
                     return result;
@@ -149,7 +147,7 @@ namespace ValleRen.Services.Services.WebClient
                 var errorMessage = eHttp.Message;
                 logger.LogError(errorMessage);
 
-                if (typeof(T).GetType().BaseType.Equals(typeof(WebRequestResponse)))
+                if (typeof(T).GetConstructor([typeof(string)]) is not null)
                 {
                     result = (T)Activator.CreateInstance(typeof(T), new object[] { eHttp.Message });
                     return result;
