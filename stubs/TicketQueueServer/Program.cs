@@ -66,9 +66,12 @@ namespace TicketQueueServer
 
             app.MapGet("/pauza/{locationId}/{counterId}", (int locationId, int counterId, HttpRequest request) =>
             {
-                var location = data.Location(locationId);
-                location.Counters.First(c => c.CounterId == counterId).OnBreak = true;
-                return new { displays = data.DisplayUrls(location, request) };
+                lock (data)
+                {
+                    var location = data.Location(locationId);
+                    location.Counters.First(c => c.CounterId == counterId).OnBreak = true;
+                    return new { displays = data.DisplayUrls(location, request) };
+                }
             });
 
             app.MapGet("/display/{name}", (string name) =>
