@@ -131,9 +131,11 @@ namespace ValleRen.Tests
             Assert.Equal(2, ((PauzaWebResponse)pauza.Body).Displays.Count);
             Assert.True(counter.OnBreak);
 
-            Assert.Equal(UrmatorulBon_Get_Ok, machine.MoveNextState(MoveToNextTicket).Result);
+            Step(machine, FinalizedTicket, ExpectedUrmatorulBon, CounterBreak);
+            Step(machine, MoveToNextTicket, UrmatorulBon_Get_Ok, WaitingForClient);
             Assert.False(counter.OnBreak);
             Assert.Equal(("WaitingForClient", 11), (Ticket(101).Status, Ticket(101).CounterId));
+            Step(machine, StartWorkingOnTicket, IncepeLucrul_Post_Ok, TicketWorkInProgress);
         }
 
         [Theory]

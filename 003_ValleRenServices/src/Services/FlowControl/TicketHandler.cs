@@ -204,9 +204,7 @@ namespace ValleRen.Services.Services.FlowControl
                 var state = TransitionAttemptResult.Pauza_Get_Error;
                 var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
 
-                // A failure here is logged at Information level, unlike the other failed
-                // transitions.
-                logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Ghiseul nu a putut fi mutat in stare pauza");
+                logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Ghiseul nu a putut fi mutat in stare pauza");
                 return transitionResult;
             }
         }

@@ -225,20 +225,17 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
             switch (command)
             {
                 case StateMachineCommand.MoveToNextTicket:
-                    result = ticketHandler.GetNextTicket(locationId, counterId);
-                    // Leaving a break with Next goes to WaitingForClient only on an empty queue;
-                    // every other outcome, including a called ticket, goes to StandBy.
-                    State = result.Result == TransitionAttemptResult.NuExistaBonuriEmise
-                        ? StateMachineState.WaitingForClient : StateMachineState.StandBy;
-                    return result;
+                    // Leaving a break, Next is taken as StandBy takes it.
+                    State = StateMachineState.StandBy;
+                    return StandByState(command);
                 case StateMachineCommand.CloseTheApplication:
                     result = ClientClosesTheApplication();
                     return result;
             }
             #endregion
 
-            // Unrecognised commands during a break reuse the work-in-progress error code.
-            result = TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedAnuleazaBonOrBonFinalizat);
+            // During a break only Next is accepted.
+            result = TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedUrmatorulBon);
             return result;
         }
 
