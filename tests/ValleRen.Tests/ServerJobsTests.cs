@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -149,6 +150,17 @@ namespace ValleRen.Tests
             var response = Step(Machine(services, 1, 11), MoveToNextTicket, result, state);
 
             Assert.Equal(102, ((NextTicketRoot)response.Body).Id);
+        }
+
+        [Fact]
+        public async Task HeldTicketOfAnotherStatus_IsAnErrorAndStaysInStandBy()
+        {
+            await using var other = WebApplication.Create(["--urls", "http://127.0.0.1:0"]);
+            other.MapPost("/tickets/next", () => Results.Json(new { id = 102, status = "Finalized" }, statusCode: 207));
+            await other.StartAsync();
+            using var held = ServicesTests.Services(Settings(other.Urls.First()));
+
+            Step(Machine(held, 1, 11), MoveToNextTicket, UrmatorulBon_Get_Error, StandBy);
         }
 
         [Fact]

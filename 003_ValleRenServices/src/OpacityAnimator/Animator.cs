@@ -17,9 +17,9 @@ namespace ValleRen.Services.OpacityAnimator
                 while (step < 100)
                 {
                     Thread.Sleep(10);
-                    // 100 steps of 10 ms give about one second. Opacity climbs 0.00 to 0.99 for
-                    // Show and falls 1.00 to 0.01 otherwise, so the exact end value is never sent.
-                    var opacity = 0.01 * step;
+                    // 100 steps of 10 ms give about one second. Opacity climbs 0.01 to 1.00 for
+                    // Show and falls 0.99 to 0.00 otherwise, so each fade ends on its exact value.
+                    var opacity = 0.01 * (step + 1);
                     opacity = direction == AnimatorAction.Show ? opacity : 1f - opacity;
                     opacityCallback?.Invoke(opacity);
                     step++;

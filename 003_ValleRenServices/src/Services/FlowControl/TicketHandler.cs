@@ -72,9 +72,7 @@ namespace ValleRen.Services.Services.FlowControl
                 }
                 case 207:
                 {
-                    // A 207 with any other status, or none, leaves state at its default value; the
-                    // emitter then throws NotImplementedException unless that default is one of
-                    // its listed cases.
+                    // A 207 with any other status, or none, is reported as a failed fetch.
                     switch (response?.Status?.ToLower())
                     {
                         case "waitingforclient":
@@ -83,6 +81,8 @@ namespace ValleRen.Services.Services.FlowControl
                         case "inprogress":
                             state = TransitionAttemptResult.BonPrecedent_inProgress_Get_Ok;
                             break;
+                        default:
+                            return TransitionAttemptResultEmitter.GetAtemptResult(result: TransitionAttemptResult.UrmatorulBon_Get_Error, body: response);
                     }
 
                     var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
