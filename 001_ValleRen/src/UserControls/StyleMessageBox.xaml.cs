@@ -14,7 +14,7 @@ namespace ValleRen.UserControls
     /// <summary>
     /// Interaction logic for StyleMessageBox.xaml
     /// </summary>
-    public partial class StyleMessageBox : Window
+    public partial class StyleMessageBox : Window, INotifyPropertyChanged
     {
         /// <summary>
         /// Backing field for MessageBoxText; starts empty so the bound TextBlock never receives

@@ -218,8 +218,7 @@ namespace ValleRen.Mvvm.ViewModels
         }
 
         /// <summary>
-        /// Returns nulls when the file is missing or empty; malformed JSON makes Deserialize throw
-        /// and is not caught here.
+        /// Returns nulls when the file is missing, empty or not valid JSON.
         /// </summary>
         private (Location? lastLocation, Counter? lastCounter) LoadPreviousSelections()
         {
@@ -229,7 +228,15 @@ namespace ValleRen.Mvvm.ViewModels
             {
                 return selections;
             }
-            var result = JsonSerializer.Deserialize<PreviousLocationCounterSelections>(jsonString);
+            PreviousLocationCounterSelections? result = null;
+            try
+            {
+                result = JsonSerializer.Deserialize<PreviousLocationCounterSelections>(jsonString);
+            }
+            catch (JsonException ex)
+            {
+                this.logger?.LogError($"could not read previously selected location, counter file message: {ex.Message}");
+            }
             if (result != null)
             {
                 selections.lastLocation = result.LastLocation;
@@ -372,8 +379,8 @@ namespace ValleRen.Mvvm.ViewModels
                         {
                             Application.Current.Dispatcher.Invoke(() =>
                             {
-                                // MoveCurrentTo with an object from the old list normally finds no
-                                // match in the new one, leaving no counter selected.
+                                // LoadCountersList has cleared selectedCounter, so this leaves no
+                                // counter selected.
                                 return this.Counters?.MoveCurrentTo(this.selectedCounter);
                             });
                         }
@@ -390,16 +397,12 @@ namespace ValleRen.Mvvm.ViewModels
             this.ProgressbarValue = 60;
             if (counters != null)
             {
-                // An empty downloaded list leaves the previous Counters view in place; only a null
-                // result produces an empty view.
+                // An empty downloaded list gives an empty view, as a null result does.
                 var counterList = new List<Counter>(counters);
                 if (counterList != null)
                 {
-                    if (counterList.Count > 0)
-                    {
-                        Counters = new CollectionView(counters!);
-                        Counters.CurrentChanged += Counters_CurrentChanged;
-                    }
+                    Counters = new CollectionView(counters!);
+                    Counters.CurrentChanged += Counters_CurrentChanged;
                 }
             }
             else
@@ -410,6 +413,7 @@ namespace ValleRen.Mvvm.ViewModels
             }
             // Starts with no counter selected so the clerk, or the saved selection, picks one
             // explicitly.
+            this.selectedCounter = null;
             Application.Current.Dispatcher.Invoke(() =>
             {
                 return this.Counters?.MoveCurrentTo(-1);

@@ -241,11 +241,13 @@ namespace ValleRen.Mvvm.ViewModels
                 stateMachine.LoadMachine(selectedLocation?.Id, selectedCounter?.CounterId);
 
                 waitingForClientTimer.Interval = TimeSpan.FromSeconds(1);
-                // Handlers are added on every PresentTicketProcessorMessage, so a second such
-                // message would make each tick run the handler twice.
+                // Removed first, so a second PresentTicketProcessorMessage leaves each handler
+                // added once.
+                waitingForClientTimer.Tick -= WaitingForClientTimer_tick;
                 waitingForClientTimer.Tick += WaitingForClientTimer_tick;
 
                 checkIsReservedOnLoop.Interval = TimeSpan.FromMinutes(1);
+                checkIsReservedOnLoop.Tick -= CheckIsReservedOnLoop_Tick;
                 checkIsReservedOnLoop.Tick += CheckIsReservedOnLoop_Tick;
 
                 animator?.Animate(AnimatorAction.Show,
@@ -350,13 +352,15 @@ namespace ValleRen.Mvvm.ViewModels
                                         {
                                             case "yes":
                                                 // A booking that is not due yet is hidden and
-                                                // rechecked every minute; the early return skips the
-                                                // fields, the displays and the client timer.
+                                                // rechecked every minute; the fields are cleared and
+                                                // the early return skips the displays and the client
+                                                // timer.
                                                 if (!IsBookingTimeLessThanOrEqualNow(root.BookingTime))
                                                 {
                                                     lastResultForIsReserved = result;
 
                                                     UserMessage = "Nu există bonuri alocate";
+                                                    ClearUiFields();
                                                     response = " ";
                                                     checkIsReservedOnLoop.Start();
                                                     return response;
