@@ -398,12 +398,8 @@ namespace ValleRen.Mvvm.ViewModels
             if (counters != null)
             {
                 // An empty downloaded list gives an empty view, as a null result does.
-                var counterList = new List<Counter>(counters);
-                if (counterList != null)
-                {
-                    Counters = new CollectionView(counters!);
-                    Counters.CurrentChanged += Counters_CurrentChanged;
-                }
+                Counters = new CollectionView(counters!);
+                Counters.CurrentChanged += Counters_CurrentChanged;
             }
             else
             {
