@@ -45,7 +45,7 @@ namespace ValleRen.Mvvm.ViewModels
         private string _timerCountdown = "00:00";
         private DispatcherTimer waitingForClientTimer = new DispatcherTimer();
         private DispatcherTimer checkIsReservedOnLoop = new DispatcherTimer();
-        private RelayCommand? _urmatorulBonCommand, _incepeLucrulCommand, _bonFinalizatCommant, _anuleazaBonCommand, _pauzaCommand;
+        private RelayCommand? _urmatorulBonCommand, _incepeLucrulCommand, _bonFinalizatCommand, _anuleazaBonCommand, _pauzaCommand;
         private Location? selectedLocation;
         private Counter? selectedCounter;
         private int elapsedTime;
@@ -217,7 +217,7 @@ namespace ValleRen.Mvvm.ViewModels
 
         public RelayCommand? UrmatorulBonCommand => _urmatorulBonCommand ??= new RelayCommand(ExecuteUrmatorulBonClickCommand, parameter => true);
         public RelayCommand? IncepeLucrulCommand => _incepeLucrulCommand ??= new RelayCommand(ExecuteIncepeLucrulClickCommand, parameter => true);
-        public RelayCommand? BonFinalizatCommand => _bonFinalizatCommant ??= new RelayCommand(ExecuteFinalizatClickCommand, parameter => true);
+        public RelayCommand? BonFinalizatCommand => _bonFinalizatCommand ??= new RelayCommand(ExecuteFinalizatClickCommand, parameter => true);
         public RelayCommand? AnuleazaBonCommand => _anuleazaBonCommand ??= new RelayCommand(ExecuteAnulatClickCommand, parameter => true);
         public RelayCommand? PauzaCommand => _pauzaCommand ??= new RelayCommand(ExecutePauzaClickCommand, parameter => true);
 

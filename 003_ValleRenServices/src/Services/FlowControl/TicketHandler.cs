@@ -48,7 +48,7 @@ namespace ValleRen.Services.Services.FlowControl
             if (response is null)
             {
                 state = TransitionAttemptResult.NuExistaBonuriEmise;
-                return TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
+                return TransitionAttemptResultEmitter.GetAttemptResult(result: state, body: response);
             }
 
             // The status code here comes from the response body, not the HTTP layer. Codes other
@@ -59,7 +59,7 @@ namespace ValleRen.Services.Services.FlowControl
                 {
                     state = TransitionAttemptResult.UrmatorulBon_Get_Ok;
 
-                    var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
+                    var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state, body: response);
                     logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Preluare bon");
                     return transitionResult;
                 }
@@ -68,7 +68,7 @@ namespace ValleRen.Services.Services.FlowControl
                 case 209:
                 {
                     state = TransitionAttemptResult.UrmatorulBon_Get_AsteaptaOperatiuneaCurenta;
-                    return TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
+                    return TransitionAttemptResultEmitter.GetAttemptResult(result: state, body: response);
                 }
                 case 207:
                 {
@@ -82,17 +82,17 @@ namespace ValleRen.Services.Services.FlowControl
                             state = TransitionAttemptResult.BonPrecedent_inProgress_Get_Ok;
                             break;
                         default:
-                            return TransitionAttemptResultEmitter.GetAtemptResult(result: TransitionAttemptResult.UrmatorulBon_Get_Error, body: response);
+                            return TransitionAttemptResultEmitter.GetAttemptResult(result: TransitionAttemptResult.UrmatorulBon_Get_Error, body: response);
                     }
 
-                    var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
+                    var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state, body: response);
                     logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Preluare bon precedent");
                     return transitionResult;
                 }
             }
 
             state = TransitionAttemptResult.UrmatorulBon_Get_Error;
-            return TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
+            return TransitionAttemptResultEmitter.GetAttemptResult(result: state, body: response);
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace ValleRen.Services.Services.FlowControl
             if (response?.StatusCode == HttpStatusCode.OK)
             {
                 var state = TransitionAttemptResult.ClientNeprezentat_Post_Ok;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Bonul a fost inchis pentru neprezentare client");
                 return transitionResult;
@@ -112,7 +112,7 @@ namespace ValleRen.Services.Services.FlowControl
             else
             {
                 var state = TransitionAttemptResult.ClientNeprezentat_Post_Error;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Bonul nu a putut fi inchis pentru neprezentare client");
                 return transitionResult;
@@ -125,7 +125,7 @@ namespace ValleRen.Services.Services.FlowControl
             if (response?.StatusCode == HttpStatusCode.OK)
             {
                 var state = TransitionAttemptResult.IncepeLucrul_Post_Ok;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} S-a inceput prelucrarea bonului");
                 return transitionResult;
@@ -133,7 +133,7 @@ namespace ValleRen.Services.Services.FlowControl
             else
             {
                 var state = TransitionAttemptResult.IncepeLucrul_Post_Error;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Nu s-a putut incepe prelucrarea bonului");
                 return transitionResult;
@@ -146,7 +146,7 @@ namespace ValleRen.Services.Services.FlowControl
             if (response?.StatusCode == HttpStatusCode.OK)
             {
                 var state = TransitionAttemptResult.AnuleazaBon_Post_Ok;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Bonul a fost anulat");
                 return transitionResult;
@@ -154,7 +154,7 @@ namespace ValleRen.Services.Services.FlowControl
             else
             {
                 var state = TransitionAttemptResult.AnuleazaBon_Post_Error;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Bonul nu a putut fi anulat");
                 return transitionResult;
@@ -167,7 +167,7 @@ namespace ValleRen.Services.Services.FlowControl
             if (response?.StatusCode == HttpStatusCode.OK)
             {
                 var state = TransitionAttemptResult.BonFinalizat_Post_Ok;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Bon finalizat");
                 return transitionResult;
@@ -175,7 +175,7 @@ namespace ValleRen.Services.Services.FlowControl
             else
             {
                 var state = TransitionAttemptResult.BonFinalizat_Post_Error;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Bonul nu a putut fi finalizat");
                 return transitionResult;
@@ -194,7 +194,7 @@ namespace ValleRen.Services.Services.FlowControl
             if (response is not null)
             {
                 var state = TransitionAttemptResult.Pauza_Get_Ok;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state, body: response);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state, body: response);
 
                 logger.LogInformation($"Locatie:{locationId} ghiseu:{counterId} Ghiseu in pauza");
                 return transitionResult;
@@ -202,7 +202,7 @@ namespace ValleRen.Services.Services.FlowControl
             else
             {
                 var state = TransitionAttemptResult.Pauza_Get_Error;
-                var transitionResult = TransitionAttemptResultEmitter.GetAtemptResult(result: state);
+                var transitionResult = TransitionAttemptResultEmitter.GetAttemptResult(result: state);
 
                 logger.LogError($"Locatie:{locationId} ghiseu:{counterId} Ghiseul nu a putut fi mutat in stare pauza");
                 return transitionResult;

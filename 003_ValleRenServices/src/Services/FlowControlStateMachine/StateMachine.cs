@@ -168,7 +168,7 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
 
             // Commands not handled in StandBy, such as CancelTicket or FinalizeTicket, change
             // nothing.
-            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedUrmatorulBon);
+            return TransitionAttemptResultEmitter.GetAttemptResult(TransitionAttemptResult.ExpectedUrmatorulBon);
         }
 
         public StateMachineResponse WaitingForClientState(StateMachineCommand command)
@@ -194,7 +194,7 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
             }
             #endregion
 
-            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedIncepeLucrul);
+            return TransitionAttemptResultEmitter.GetAttemptResult(TransitionAttemptResult.ExpectedIncepeLucrul);
         }
 
         public StateMachineResponse TicketWorkInProgressState(StateMachineCommand command)
@@ -216,7 +216,7 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
             }
             #endregion
 
-            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedAnuleazaBonOrBonFinalizat);
+            return TransitionAttemptResultEmitter.GetAttemptResult(TransitionAttemptResult.ExpectedAnuleazaBonOrBonFinalizat);
         }
         public StateMachineResponse CounterBreakState(StateMachineCommand command)
         {
@@ -235,7 +235,7 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
             #endregion
 
             // During a break only Next is accepted.
-            result = TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.ExpectedUrmatorulBon);
+            result = TransitionAttemptResultEmitter.GetAttemptResult(TransitionAttemptResult.ExpectedUrmatorulBon);
             return result;
         }
 
@@ -249,10 +249,10 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
             {
                 case StateMachineState.StandBy:
                 case StateMachineState.CounterBreak:
-                    return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.AplicatiaSePoateInchideNuExistaBonInLucru);
+                    return TransitionAttemptResultEmitter.GetAttemptResult(TransitionAttemptResult.AplicatiaSePoateInchideNuExistaBonInLucru);
             }
 
-            return TransitionAttemptResultEmitter.GetAtemptResult(TransitionAttemptResult.AplicatiaNuSePoateInchideExistaBonInLucru);
+            return TransitionAttemptResultEmitter.GetAttemptResult(TransitionAttemptResult.AplicatiaNuSePoateInchideExistaBonInLucru);
         }
 
         private delegate StateMachineResponse StateDelegate(StateMachineCommand command);

@@ -70,13 +70,13 @@ namespace ValleRen.Services.Services.WebClient
                 }
                
             }
-            catch (Exception eHttp)
+            catch (Exception ex)
             {
-                var errorMessage = eHttp.Message;
+                var errorMessage = ex.Message;
                 logger.LogError(errorMessage);
                 if (typeof(T).GetConstructor([typeof(string)]) is not null)
                 {
-                    result = (T)Activator.CreateInstance(typeof(T), new object[] { eHttp.Message });
+                    result = (T)Activator.CreateInstance(typeof(T), new object[] { ex.Message });
                     return result;
                 }
             }
@@ -142,14 +142,14 @@ namespace ValleRen.Services.Services.WebClient
                     return result;
                 }
             }
-            catch (Exception eHttp)
+            catch (Exception ex)
             {
-                var errorMessage = eHttp.Message;
+                var errorMessage = ex.Message;
                 logger.LogError(errorMessage);
 
                 if (typeof(T).GetConstructor([typeof(string)]) is not null)
                 {
-                    result = (T)Activator.CreateInstance(typeof(T), new object[] { eHttp.Message });
+                    result = (T)Activator.CreateInstance(typeof(T), new object[] { ex.Message });
                     return result;
                 }
             }

@@ -12,7 +12,7 @@ namespace ValleRen.Services.Services.FlowControl.Helpers
         /// Results without a case throw NotImplementedException, so a new TransitionAttemptResult
         /// value needs a case here before any handler returns it.
         /// </summary>
-        internal static StateMachineResponse GetAtemptResult(TransitionAttemptResult result, object body = null)
+        internal static StateMachineResponse GetAttemptResult(TransitionAttemptResult result, object body = null)
         {
             switch (result)
             {

@@ -13,7 +13,7 @@ using ValleRen.Services.Services.WebClient;
 
 namespace ValleRen.Services.Extensions
 {
-    public static class SeviceCollectionExtensions
+    public static class ServiceCollectionExtensions
     {
         public static IServiceCollection AddInfrastructureServices(this IServiceCollection services)
         {
