@@ -73,7 +73,7 @@ namespace ValleRen.Services.Services.FlowControl
                 case 207:
                 {
                     // A 207 with any other status, or none, is reported as a failed fetch.
-                    switch (response?.Status?.ToLower())
+                    switch (response.Status?.ToLower())
                     {
                         case "waitingforclient":
                             state = TransitionAttemptResult.BonPrecedent_waitingForClient_Get_Ok;
@@ -224,7 +224,7 @@ namespace ValleRen.Services.Services.FlowControl
 
         private async Task<T> ChangeTicketStatusAsync<T>(string status) where T : new()
         {
-            var url = configProvider?.SetTicketStatusUrl;
+            var url = configProvider.SetTicketStatusUrl;
             // A missing ticket id is sent as an empty string rather than omitted, so the request
             // is still posted.
             string ticketId = ticket_id.HasValue ? ticket_id.ToString()! : String.Empty;

@@ -161,8 +161,7 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
                         ? StateMachineState.CounterBreak : State;
                     return result;
                 case StateMachineCommand.CloseTheApplication:
-                    result = ClientClosesTheApplication();
-                    return result;
+                    return ClientClosesTheApplication();
             }
             #endregion
 
@@ -189,8 +188,7 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
                     State = StateMachineState.TicketWorkInProgress;
                     return outcomeStart;
                 case StateMachineCommand.CloseTheApplication:
-                    var result = ClientClosesTheApplication();
-                    return result;
+                    return ClientClosesTheApplication();
             }
             #endregion
 
@@ -220,7 +218,6 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
         }
         public StateMachineResponse CounterBreakState(StateMachineCommand command)
         {
-            StateMachineResponse result = default;
             #region Command
             switch (command)
             {
@@ -229,14 +226,12 @@ namespace ValleRen.Services.Services.FlowControlStateMachine
                     State = StateMachineState.StandBy;
                     return StandByState(command);
                 case StateMachineCommand.CloseTheApplication:
-                    result = ClientClosesTheApplication();
-                    return result;
+                    return ClientClosesTheApplication();
             }
             #endregion
 
             // During a break only Next is accepted.
-            result = TransitionAttemptResultEmitter.GetAttemptResult(TransitionAttemptResult.ExpectedUrmatorulBon);
-            return result;
+            return TransitionAttemptResultEmitter.GetAttemptResult(TransitionAttemptResult.ExpectedUrmatorulBon);
         }
 
         /// <summary>

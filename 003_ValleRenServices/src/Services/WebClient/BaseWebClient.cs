@@ -6,6 +6,7 @@ using ValleRen.Services.Services.FlowControl.PostBody;
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -35,8 +36,8 @@ namespace ValleRen.Services.Services.WebClient
             var result = default(T);
             try
             {
-                using var client = new System.Net.Http.HttpClient();
-                client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue(header));
+                using var client = new HttpClient();
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(header));
                 // The request is awaited synchronously here, so the calling thread blocks until
                 // the response headers arrive.
                 var response = client.GetAsync(url).GetAwaiter().GetResult();
@@ -59,7 +60,7 @@ namespace ValleRen.Services.Services.WebClient
                     return result;
                 }
             }
-            catch (System.Net.Http.HttpRequestException eHttp)
+            catch (HttpRequestException eHttp)
             {
                 var errorMessage = eHttp.Message;
                 logger.LogError(errorMessage);
@@ -94,9 +95,9 @@ namespace ValleRen.Services.Services.WebClient
             var result = default(T);
             try
             {
-                using var client = new System.Net.Http.HttpClient();
+                using var client = new HttpClient();
                 {
-                    client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue(header));
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(header));
 
                     var content = new StringContent(jsonData, Encoding.UTF8, header);
 
@@ -131,7 +132,7 @@ namespace ValleRen.Services.Services.WebClient
                 }
 
             }
-            catch (System.Net.Http.HttpRequestException eHttp)
+            catch (HttpRequestException eHttp)
             {
                 var errorMessage = eHttp.Message;
                 logger.LogError(errorMessage);
