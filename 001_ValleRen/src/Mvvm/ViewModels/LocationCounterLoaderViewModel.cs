@@ -113,8 +113,7 @@ namespace ValleRen.Mvvm.ViewModels
                 });
                 return;
             }
-            var logMessage = "Lista locatii descarcata cu succes";
-            this.logger.LogInformation(logMessage);
+            this.logger.LogInformation("Lista locatii descarcata cu succes");
             ProgressbarValue = 50;
             ProgressbarValue = 100;
             this.animator?.Animate(AnimatorAction.Hide, o =>
@@ -138,8 +137,7 @@ namespace ValleRen.Mvvm.ViewModels
         }
         private async Task<T> DownloadDataAsync<T>(string apiUrl) where T : new()
         {
-            var result = await this.webClient.GetAsync<T>(apiUrl);
-            return result;
+            return await this.webClient.GetAsync<T>(apiUrl);
         }
     }
 }

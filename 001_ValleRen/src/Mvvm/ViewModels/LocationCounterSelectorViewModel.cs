@@ -89,14 +89,7 @@ namespace ValleRen.Mvvm.ViewModels
                 }
                 else
                 {
-                    Action<Object> action = new Action<Object>(this.ExecuteSelectCommand);
-                    Func<Object, bool> canExecute = new Func<Object, bool>(
-                       (object parameter) =>
-                       {
-                           return true;
-                       }
-                    );
-                    this._selectCommand = new RelayCommand(action, canExecute);
+                    this._selectCommand = new RelayCommand(this.ExecuteSelectCommand, parameter => true);
 
                     return this._selectCommand;
                 }
@@ -183,9 +176,9 @@ namespace ValleRen.Mvvm.ViewModels
         {
             if (message is PresentLocationCounterSelectorMessage locationCounterSelectorMessage)
             {
-                if (locationCounterSelectorMessage!.Locations is not null)
+                if (locationCounterSelectorMessage.Locations is not null)
                 {
-                    this.Locations = new CollectionView(locationCounterSelectorMessage?.Locations);
+                    this.Locations = new CollectionView(locationCounterSelectorMessage.Locations);
                     this.Locations.CurrentChanged += Locations_CurrentChanged;
 
                     var selections = LoadPreviousSelections();
@@ -398,7 +391,7 @@ namespace ValleRen.Mvvm.ViewModels
             if (counters != null)
             {
                 // An empty downloaded list gives an empty view, as a null result does.
-                Counters = new CollectionView(counters!);
+                Counters = new CollectionView(counters);
                 Counters.CurrentChanged += Counters_CurrentChanged;
             }
             else
@@ -456,8 +449,7 @@ namespace ValleRen.Mvvm.ViewModels
         }
         private async Task<T> DownloadDataAsync<T>(string apiUrl) where T : new()
         {
-            var result = await this.webClient.GetAsync<T>(apiUrl);
-            return result;
+            return await this.webClient.GetAsync<T>(apiUrl);
         }
 
         /// <summary>

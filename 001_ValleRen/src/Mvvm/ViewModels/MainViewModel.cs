@@ -1,7 +1,6 @@
 using Microsoft.VisualStudio.PlatformUI;
 using ValleRen.ActionOutcome.FlowControlStateMachine;
 using ValleRen.ActionOutcome.Messenger.Messages;
-using ValleRen.ActionOutcome.WebClient.JsonWebResponses;
 using ValleRen.Commands;
 using ValleRen.Contracts.FlowControlStateMachine;
 using ValleRen.Contracts.Messenger;
@@ -53,32 +52,22 @@ namespace ValleRen.Mvvm.ViewModels
         {
             if (message is LocationsCountersDownloadedMessage locationsCountersDownloadedMessage)
             {
-                List<Location>? locations = locationsCountersDownloadedMessage.Locations;
-                List<Counter>? counters = locationsCountersDownloadedMessage.Counters;
-
-                var message_to_be_broadcast = new PresentLocationCounterSelectorMessage
+                messageBus?.BroadcastMessage(new PresentLocationCounterSelectorMessage
                 {
-                    Locations = locations,
-                    Counters = counters
-                };
-
-                messageBus?.BroadcastMessage(message_to_be_broadcast);
+                    Locations = locationsCountersDownloadedMessage.Locations,
+                    Counters = locationsCountersDownloadedMessage.Counters
+                });
             }
 
             // The two checks are independent ifs, so one message type is handled by at most one
             // branch because the types differ, not because of the order.
             if (message is LocationCounterSelectedMessage locationCounterSelectedMessage)
             {
-                Location location = locationCounterSelectedMessage.Location;
-                Counter ghiseu = locationCounterSelectedMessage.Ghiseu;
-
-                var message_to_be_broadcast = new PresentTicketProcessorMessage
+                messageBus?.BroadcastMessage(new PresentTicketProcessorMessage
                 {
-                    Location = location,
-                    Counter = ghiseu
-                };
-
-                messageBus?.BroadcastMessage(message_to_be_broadcast);
+                    Location = locationCounterSelectedMessage.Location,
+                    Counter = locationCounterSelectedMessage.Ghiseu
+                });
             }
         }
 

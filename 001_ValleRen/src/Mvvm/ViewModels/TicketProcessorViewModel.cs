@@ -322,7 +322,7 @@ namespace ValleRen.Mvvm.ViewModels
                     {
                         if (result.Body is NextTicketRoot root)
                         {
-                            var displays = root?.Displays;
+                            var displays = root.Displays;
                             string url = configProvider?.NotificationDisplayUrl;
 
                             displayMessagesWebClient.SendDisplayMessage(displays, selectedLocation?.Id.ToString(), url);
@@ -336,12 +336,12 @@ namespace ValleRen.Mvvm.ViewModels
                     {
                         if (result.Body is NextTicketRoot root)
                         {
-                            if (root?.TimeToWaitForNextClient != null)
+                            if (root.TimeToWaitForNextClient != null)
                                 countdownInterval = int.Parse(root.TimeToWaitForNextClient.Trim());
 
                             // A missing status code becomes 0 and falls to the default branch,
                             // leaving the fields unchanged.
-                            int statusCode = root != null && root.StatusCode != null ? (int)root.StatusCode : 0;
+                            int statusCode = root.StatusCode ?? 0;
                             switch (statusCode)
                             {
                                 case 200:
@@ -367,7 +367,7 @@ namespace ValleRen.Mvvm.ViewModels
                                                 }
                                                 else
                                                 {
-                                                    OraProgramare = root?.BookingTime?.ToString();
+                                                    OraProgramare = root.BookingTime?.ToString();
                                                 }
                                                 break;
                                             case "no":
@@ -380,16 +380,14 @@ namespace ValleRen.Mvvm.ViewModels
                                         ProgramareOnline = root.IsReserved.ToLower().Equals("yes") ? "Da" : "Nu";
                                     }
 
-                                    Operation = root?.OperationLang?.Ro;
-                                    // With a null root this yields null, so the bound field
-                                    // becomes null rather than empty.
-                                    OperationCount = root?.OperationCount.ToString();
-                                    NumarBon = root?.TicketNo;
-                                    Cui = root?.Cui;
-                                    Cnp = root?.Cnp?.ToString()?.Trim();
+                                    Operation = root.OperationLang?.Ro;
+                                    OperationCount = root.OperationCount.ToString();
+                                    NumarBon = root.TicketNo;
+                                    Cui = root.Cui;
+                                    Cnp = root.Cnp?.ToString()?.Trim();
                                     UserMessage = result.Message;
 
-                                    var displays = root?.Displays;
+                                    var displays = root.Displays;
                                     string url = configProvider?.NotificationDisplayUrl;
 
                                     displayMessagesWebClient.SendDisplayMessage(displays, selectedLocation?.Id.ToString(), url);
@@ -425,7 +423,7 @@ namespace ValleRen.Mvvm.ViewModels
                             // SendCommandToStateMachine once this method returns.
                             TicketStatus = "In pauză";
 
-                            var displays = pauzaWebResponse?.Displays;
+                            var displays = pauzaWebResponse.Displays;
                             string url = configProvider?.NotificationDisplayUrl;
 
                             displayMessagesWebClient.SendDisplayMessage(displays, selectedLocation?.Id.ToString(), url);
@@ -511,17 +509,17 @@ namespace ValleRen.Mvvm.ViewModels
                     }
                     else
                     {
-                        OraProgramare = root?.BookingTime?.ToString();
+                        OraProgramare = root.BookingTime?.ToString();
                         ProgramareOnline = "Da";
 
-                        Operation = root?.OperationLang?.Ro;
-                        OperationCount = root?.OperationCount.ToString();
-                        NumarBon = root?.TicketNo;
-                        Cui = root?.Cui;
-                        Cnp = root?.Cnp?.ToString()?.Trim();
+                        Operation = root.OperationLang?.Ro;
+                        OperationCount = root.OperationCount.ToString();
+                        NumarBon = root.TicketNo;
+                        Cui = root.Cui;
+                        Cnp = root.Cnp?.ToString()?.Trim();
                         UserMessage = lastResultForIsReserved.Message;
 
-                        var displays = root?.Displays;
+                        var displays = root.Displays;
                         string url = configProvider?.NotificationDisplayUrl;
 
                         displayMessagesWebClient.SendDisplayMessage(displays, selectedLocation?.Id.ToString(), url);
