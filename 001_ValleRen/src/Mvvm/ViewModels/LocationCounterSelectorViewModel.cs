@@ -388,18 +388,9 @@ namespace ValleRen.Mvvm.ViewModels
             this.ProgressbarValue = 30;
             var counters = this.DownloadDataAsync<List<Counter>>(countersUrl!).GetAwaiter().GetResult();
             this.ProgressbarValue = 60;
-            if (counters != null)
-            {
-                // An empty downloaded list gives an empty view, as a null result does.
-                Counters = new CollectionView(counters);
-                Counters.CurrentChanged += Counters_CurrentChanged;
-            }
-            else
-            {
-                Counters = new CollectionView(new List<Counter>());
-                Counters.CurrentChanged += Counters_CurrentChanged;
-
-            }
+            // A null result gives an empty view, as an empty downloaded list does.
+            Counters = new CollectionView(counters ?? new List<Counter>());
+            Counters.CurrentChanged += Counters_CurrentChanged;
             // Starts with no counter selected so the clerk, or the saved selection, picks one
             // explicitly.
             this.selectedCounter = null;
